@@ -202,14 +202,14 @@ namespace TalroDor.Spiral
 		private void CheckAdAvailable(Action<bool> rewardedVideoSuccess)
 		{
 
-			// With a rewarded video ready, the continue screen decides. Otherwise the run ends at
-			// once as an obstacle death.
+			// With a rewarded video ready, the continue screen decides. Otherwise the callback
+			// hears false at once, so the run ends as the death that caused it.
 			if(AdsManager.Instance.IsRewardedRady())
 			{
 						UIManager.instance.ShowContinueScreen(rewardedVideoSuccess);
 			}
 			else {
-				DOGameOver(true);
+				rewardedVideoSuccess(false);
 			}
 			
 		}
