@@ -105,12 +105,17 @@ namespace DG.Tweening
 		void Advance ()
 		{
 			if (target == null)
+			{
 				all.Remove (this);
-			if (target == null || paused)
+				return;
+			}
+			if (paused)
 				return;
 			if (!started)
+			{
 				start = get ();
-			started = true;
+				started = true;
+			}
 			elapsed += Time.deltaTime;
 			float total = duration * loops, e = Math.Min (elapsed, total);
 			int loop = duration > 0 ? Math.Min ((int) (e / duration), loops - 1) : 0;
