@@ -26,7 +26,7 @@ public static class Player
 }
 
 /// <summary>
-/// Main: the spiral is 3 floors of score without hazards, then a spike arrives at 15.0 and a hole at 17.0.
+/// Main: the first three spirals have no hazards; then a spike arrives at 15.0 and a hole at 17.0.
 /// </summary>
 public class MainTests
 {
