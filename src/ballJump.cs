@@ -17,6 +17,7 @@ public class ballJump : MonoBehaviour {
 	public bool gameOver;
 	public int score;
 	public int gems;
+	int bankedGems;
 	public Text scoretxt,gemsTxt,bestScoreTxt;
 	public Text scoretxtFailed,bestTxtFailed;
 	public  Color32[] ballColors;
@@ -117,7 +118,7 @@ public class ballJump : MonoBehaviour {
 		GameObject.Find ("ball").GetComponent<MeshRenderer> ().enabled = false;
 		GetComponent<SphereCollider> ().enabled = false;
 		GetComponent<Rigidbody> ().isKinematic = true;
-		// call stops FAIL from being scheduled twice when GameOver runs more than once.
+		// call stops FAIL from being scheduled twice for one death; Revive clears it.
 		if(call == false)
         {
 		Invoke("FAIL",1);
@@ -132,8 +133,9 @@ public class ballJump : MonoBehaviour {
 		bestTxtFailed.text = "Best : "+PlayerPrefs.GetInt ("highscore", 0);
 		scoretxtFailed.text = "Score : " + score;
 		explosionSound.Play ();
-		// Run gems are added to the persisted coin total each time this runs.
-		PlayerPrefs.SetInt ("totalcoins", PlayerPrefs.GetInt ("totalcoins", 0) + gems);
+		// Run gems not banked by an earlier death of this run are added to the persisted coin total.
+		PlayerPrefs.SetInt ("totalcoins", PlayerPrefs.GetInt ("totalcoins", 0) + gems - bankedGems);
+		bankedGems = gems;
 	}
 
 	bool isShow;
@@ -181,6 +183,7 @@ public class ballJump : MonoBehaviour {
 	public void Revive()
 	{
 		gameOver = false;
+		call = false;
 		GetComponent<MeshRenderer> ().enabled = true;
 		GetComponent<SphereCollider> ().enabled = true;
 		GetComponent<Rigidbody> ().isKinematic = false;

@@ -105,6 +105,10 @@ public class BallTests
 		Assert.NotNull (Shown ("Fail"));
 		Assert.True (ball.GetComponent<MeshRenderer> ().enabled && ball.GetComponent<SphereCollider> ().enabled);
 		Assert.False (ball.GetComponent<Rigidbody> ().isKinematic);
+		// Revived where it died, it dies again: a second fail screen, and its gems banked once.
+		Play ("Ball", "10.5", "1", "3", "Revive@9.25", "totalcoins=3");
+		Assert.True (Said ("10.27 ad banner shown"));
+		Assert.Equal (4, PlayerPrefs.GetInt ("totalcoins"));
 	}
 
 	[Fact]
